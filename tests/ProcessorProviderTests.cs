@@ -39,7 +39,7 @@ namespace HP.TouchpointAnalyticsClient.Tests
         {
             return JObject.FromObject(new
             {
-                DeviceID = "CPU" + id, Name = "cpu " + id, Description = "desc " + id, Processorid = id,
+                DeviceID = "CPU" + id, Name = "cpu " + id, Description = "desc " + id, ProcessorId = id,
                 NumberOfCores = 4, NumberOfEnabledCore = 3, NumberOfLogicalProcessors = 8, AddressWidth = 64,
                 DataWidth = 32, MaxClockSpeed = 3000, L2CacheSize = 512, L3CacheSize = 8192,
                 VirtualizationFirmwareEnabled = false
