@@ -3,15 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using HP.TouchpointAnalyticsClient.Commons.Interfaces;
 using HP.TouchpointAnalyticsClient.Commons.Objects;
-using HP.TouchpointAnalyticsClient.Commons.Utils;
 
 namespace HP.TouchpointAnalyticsClient.Commons
 {
     /// <summary>
     /// Base of every provider: collects its records and hands on what changed since the last run
     /// </summary>
-    public abstract class Provider : ProviderLogInfoUtils
+    public abstract class Provider
     {
+        /// <summary>
+        /// name of provider
+        /// </summary>
+        public abstract string Name { get; }
+
         /// <summary>
         /// Type of the records this provider collects
         /// </summary>

@@ -165,7 +165,7 @@ namespace HP.TouchpointAnalyticsClient.Providers.Processor
                     LOG.Info(msg);
                     EventLogUtils.WriteEntryInEvents(msg,
                         EventLogEntryType.Information,
-                        WindowsEventCodes.PROCESSOR_PROVIDER_HP_WMI_FIELD_OR_VALUE_NOT_FOUND, ((ProviderLogInfoUtils)this).Name,
+                        WindowsEventCodes.PROCESSOR_PROVIDER_HP_WMI_FIELD_OR_VALUE_NOT_FOUND, Name,
                         EventLogEntryType.Error);
 
                     //reading value from Win32_Processor class by non-hp method
@@ -194,7 +194,7 @@ namespace HP.TouchpointAnalyticsClient.Providers.Processor
                     var msg = "CASL Not Installed";
                     EventLogUtils.WriteEntryInEvents(msg,
                         EventLogEntryType.Information,
-                        WindowsEventCodes.CASL_NOT_INSTALLED, ((ProviderLogInfoUtils)this).Name,
+                        WindowsEventCodes.CASL_NOT_INSTALLED, Name,
                         EventLogEntryType.Error);
 
                     LOG.Info(msg);
@@ -225,7 +225,7 @@ namespace HP.TouchpointAnalyticsClient.Providers.Processor
                 LOG.Info(msg);
                 EventLogUtils.WriteEntryInEvents(msg + e.Message,
                    EventLogEntryType.Information,
-                    WindowsEventCodes.PROCESSOR_PROVIDER_NON_HP_WMI_FIELD_NOT_FOUND, ((ProviderLogInfoUtils)this).Name,
+                    WindowsEventCodes.PROCESSOR_PROVIDER_NON_HP_WMI_FIELD_NOT_FOUND, Name,
                     EventLogEntryType.Error);
             }
 
@@ -295,7 +295,7 @@ namespace HP.TouchpointAnalyticsClient.Providers.Processor
                     e.Message,
                     EventLogEntryType.Information,
                     WindowsEventCodes.
-                        PROCESSOR_PROVIDER_HP_WMI_FIELD_NOT_FOUND, ((ProviderLogInfoUtils)this).Name,
+                        PROCESSOR_PROVIDER_HP_WMI_FIELD_NOT_FOUND, Name,
                     EventLogEntryType.Error);
             }
 
